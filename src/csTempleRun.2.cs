@@ -196,7 +196,7 @@ public partial class csTempleRun : MonoBehaviour
 				float bHeight=bombHeight;
 				// Only Ruin cells get an actual mine, but the sign below is still considered for
 				// other themes.
-				if (cell.CellTheme == enCellTheme.Ruin)
+				if (cell.CellTheme == enCellTheme.Stone)
 				{
 					Transform mineTransform;
 					if (bombFlexiblePosition)
@@ -231,7 +231,7 @@ public partial class csTempleRun : MonoBehaviour
 				{
 					// Ruin signs are raised by 1. Other themes are lowered by 5, and the y > 0
 					// check then drops those signs unless the cell stands higher than 5.
-					Vector3 vSignPos = cell.CellPosition + Vector3.up * (cell.CellTheme == enCellTheme.Ruin ? 1f : -5f);
+					Vector3 vSignPos = cell.CellPosition + Vector3.up * (cell.CellTheme == enCellTheme.Stone ? 1f : -5f);
 					
 					if (cell.CellDirection == csTempleRun.enCellDir.North)
 					{
@@ -624,7 +624,7 @@ public partial class csTempleRun : MonoBehaviour
 		// Cells are placed in a continuous line
 		Vector3 xPos = prevCell.CellPosition;
 		// The height is reset from the theme, not copied from the previous cell.
-		xPos.y = (cell.CellTheme == enCellTheme.Ruin ? m_tileBaseHeightRuin : m_tileBaseHeightBridge);
+		xPos.y = (cell.CellTheme == enCellTheme.Stone ? m_tileBaseHeightRuin : m_tileBaseHeightBridge);
 		// The new cell is stepped along the previous cell's heading before any turn. A turning
 		// cell therefore sits straight ahead, and only the cells after it follow the new heading.
 		switch (prevCell.CellDirection)

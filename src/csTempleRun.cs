@@ -344,6 +344,6 @@ public partial class csTempleRun : MonoBehaviour
 				}
 			yield return null;
 		}
-		a1.GetComponent<AudioSource>().Stop();
+		a1.Stop();
 	}
 }
