@@ -369,7 +369,9 @@ public partial class csTempleRun : MonoBehaviour
 		if (m_player != null && m_player.activeSelf)
 			PoolManager.Pools["Pool"].Despawn(m_player.transform);
 		m_playerCell = m_cells[0];
-		m_player = PoolManager.Pools["Pool"].Spawn(m_playerPrefab.transform, m_playerCell.CellPosition + Vector3.up * (m_playerBaseHeight - m_playerCell.CellPosition.y), Quaternion.identity).gameObject;
+		Vector3 start = m_playerCell.CellPosition;
+		start.y = m_playerBaseHeight;
+		m_player = PoolManager.Pools["Pool"].Spawn(m_playerPrefab.transform, start, Quaternion.identity).gameObject;
 		m_player_stat = true;
 		m_playerDirection = m_playerNextDirection = m_previousCellDirection = enCellDir.North;
 		m_playerProgress = 0.5f;
