@@ -206,7 +206,6 @@ namespace UnityEngine
 		internal List<Transform> children = new List<Transform>();
 
 		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; } }
-		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; } }
 		public Vector3 lossyScale { get { return m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); } }
 		public Vector3 position
 		{
@@ -247,8 +246,6 @@ namespace UnityEngine
 		internal void Attach(Transform parent) { m_parent = parent; parent.children.Add(this); }
 		internal void Detach() { if (m_parent != null) m_parent.children.Remove(this); m_parent = null; }
 
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 		/// <summary>A direct child by name.</summary>
 		public Transform Find(string name)
