@@ -188,6 +188,10 @@ public partial class csTempleRun : MonoBehaviour
         {
             return m_ITileBrokenHalf;
         }
+        if ((m_ITileBrokenHalf_Left != null) && (objName == m_ITileBrokenHalf_Left.name))
+        {
+            return m_ITileBrokenHalf_Left;
+        }
         if (objName == m_ITile_ObstacleJump.name)
         {
             return m_ITile_ObstacleJump;
@@ -217,6 +221,10 @@ public partial class csTempleRun : MonoBehaviour
         if (objName == m_Bridge_ITileBrokenHalf.name)
         {
             return m_Bridge_ITileBrokenHalf;
+        }
+        if ((m_Bridge_ITileBrokenHalf_Left != null) && (objName == m_Bridge_ITileBrokenHalf_Left.name))
+        {
+            return m_Bridge_ITileBrokenHalf_Left;
         }
         if (objName == m_Bridge_ITile_ObstacleJump.name)
         {

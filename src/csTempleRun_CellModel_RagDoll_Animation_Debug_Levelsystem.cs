@@ -350,7 +350,7 @@ public partial class csTempleRun : MonoBehaviour
 					}
 				}
 			}
-			foreach (Transform wallTransform in basisModel.GetComponentsInChildren(typeof(Transform)))
+			foreach (Transform wallTransform in basisModel.GetComponentsInChildren(typeof(Transform), true))
 			{
 				if (wallsToMove)
 				{
@@ -363,7 +363,7 @@ public partial class csTempleRun : MonoBehaviour
 
 						if (SceneryOnTiles)
 						{
-							foreach (Transform SmallTransform in wallTransform.GetComponentsInChildren(typeof(Transform)))
+							foreach (Transform SmallTransform in wallTransform.GetComponentsInChildren(typeof(Transform), true))
 							{
 								if ((bool)SmallTransform.GetComponent<Properties>())
 								{
@@ -394,7 +394,7 @@ public partial class csTempleRun : MonoBehaviour
 						wallTransform.localPosition = new Vector3(XR, wallTransform.localPosition.y, wallTransform.localPosition.z);
 						if (SceneryOnTiles)
 						{
-							foreach (Transform SmallTransform in wallTransform.GetComponentsInChildren(typeof(Transform)))
+							foreach (Transform SmallTransform in wallTransform.GetComponentsInChildren(typeof(Transform), true))
 							{
 								if ((bool)SmallTransform.GetComponent<Properties>())
 								{

@@ -56,6 +56,7 @@ public static class Program
 		if (command == "send" && w.Length == 3)
 		{
 			Find(w[1]).SendMessage(w[2]);
+			Engine.Frame();
 			return "sent " + w[2] + " to " + w[1] + "; " + Status();
 		}
 		if (command == "set" && w.Length == 4)

@@ -119,7 +119,7 @@ public class RunTests
 	[Fact]
 	public void SwipesJumpSlideAndChooseTurnTiltLeans()
 	{
-		csTempleRun runner = Game.StartRun();
+		csTempleRun runner = Game.StartRun(2);
 		GameObject player = Player(runner);
 		Program.Execute("swipe up");
 		Assert.True(player.transform.position.y > runner.m_playerBaseHeight + 0.5f);
@@ -393,24 +393,25 @@ public class RunTests
 	[Fact]
 	public void SavedLevelPlaysBackCellForCellAndItsEndStartsTheNextLevel()
 	{
-		Game.Load(1, 6);
+		Game.Load(1, 3);
 		Program.Execute("frames 1");
 		csTempleRun runner = Game.Runner;
 		List<Cell> cells = Cells(runner);
 		List<string> saved = cells.Select(Describe).ToList();
+		Assert.Contains(saved, d => d.EndsWith(" ITileBrokenHalf_Left(Clone)"));
 		Program.Execute("send Runner SaveLevel");
+		Program.Execute("set Runner LevelSystemActive true");
+		Program.Execute("click Start");
 		Program.Execute("frames 1");
+		Assert.Equal(saved, cells.Select(Describe));
+		Assert.Equal(saved, runner.LevelDefinitionLevels[0].m_cellsLevel.Select(Describe));
 		Program.Execute("set Runner levelNumberToWorkOn 2");
 		Program.Execute("set Runner fillAllPossibleLevels true");
 		Program.Execute("send Runner SaveLevel");
-		Program.Execute("frames 1");
 		Assert.Equal(new[] { 16, 19, 21 }, runner.LevelDefinitionLevels.Select(l => l.m_cellsLevel.Count));
-		Assert.Equal(saved, runner.LevelDefinitionLevels[0].m_cellsLevel.Select(Describe));
 
 		Program.Execute("set Runner levelNumberToWorkOn 1");
-		Program.Execute("set Runner LevelSystemActive true");
 		Game.Call(runner, "LoadLevel");
-		Assert.Equal(saved, cells.Select(Describe));
 		Assert.All(Enumerable.Range(1, cells.Count - 1), i => Assert.Same(cells[i], Ahead(cells[i - 1])));
 
 		Cell last = cells.Last();
@@ -446,20 +447,34 @@ public class RunTests
 	{
 		csTempleRun runner = Game.StartRun(7);
 		foreach (Transform tile in Cells(runner).Where(c => c.CellModel != null).Select(c => c.CellModel.transform))
+			CheckPlacing(runner, tile);
+		// A pooled tile placed again chooses from all its pieces, not only those shown last time
+		GameObject reused = Cells(runner).First(c => c.CellModel != null && c.CellModel.name == "ITile(Clone)").CellModel;
+		HashSet<string> shown = new HashSet<string>();
+		for (int i = 0; i < 30; i++)
 		{
-			Transform left = tile.Find("WallLeft"), right = tile.Find("WallRight");
-			float freeLeft = runner.wallMoveRange - (left.localPosition.x + 4f) / runner.rasterLength, freeRight = runner.wallMoveRange - (4f - right.localPosition.x) / runner.rasterLength;
-			Assert.InRange(freeLeft, 0f, runner.wallMoveRange);
-			Assert.InRange(freeRight, 0f, runner.wallMoveRange);
-			Properties[] shownLeft = left.GetComponentsInChildren<Properties>(), shownRight = right.GetComponentsInChildren<Properties>();
-			Assert.InRange(shownLeft.Length, 0, 1);
-			Assert.InRange(shownRight.Length, 0, 1);
-			Assert.All(shownLeft, p => Assert.True(p.slicesUsed <= freeLeft));
-			Assert.All(shownRight, p => Assert.True(p.slicesUsed <= freeRight));
-			if (shownLeft.Length == 1 && shownRight.Length == 1)
-				Assert.Equal(shownLeft[0].ObjectGroup, shownRight[0].ObjectGroup);
-			Assert.Single(tile.GetComponentsInChildren<Properties>(), p => p.Type != Properties.objectType.scenery);
-			Assert.Contains(left.GetComponent<Renderer>().sharedMaterial, runner.wallColor);
+			Game.Call(runner, "placeObjects", reused, runner.m_ITile);
+			shown.UnionWith(CheckPlacing(runner, reused.transform));
 		}
+		Assert.Equal(new[] { "Bathtub", "Crate", "Cupboard", "Sink", "Stove", "Vase" }, shown.OrderBy(n => n));
+	}
+
+	/// <summary>The rules of one placing; returns the names of the pieces shown.</summary>
+	static string[] CheckPlacing(csTempleRun runner, Transform tile)
+	{
+		Transform left = tile.Find("WallLeft"), right = tile.Find("WallRight");
+		float freeLeft = runner.wallMoveRange - (left.localPosition.x + 4f) / runner.rasterLength, freeRight = runner.wallMoveRange - (4f - right.localPosition.x) / runner.rasterLength;
+		Assert.InRange(freeLeft, 0f, runner.wallMoveRange);
+		Assert.InRange(freeRight, 0f, runner.wallMoveRange);
+		Properties[] shownLeft = left.GetComponentsInChildren<Properties>(), shownRight = right.GetComponentsInChildren<Properties>();
+		Assert.InRange(shownLeft.Length, 0, 1);
+		Assert.InRange(shownRight.Length, 0, 1);
+		Assert.All(shownLeft, p => Assert.True(p.slicesUsed <= freeLeft));
+		Assert.All(shownRight, p => Assert.True(p.slicesUsed <= freeRight));
+		if (shownLeft.Length == 1 && shownRight.Length == 1)
+			Assert.Equal(shownLeft[0].ObjectGroup, shownRight[0].ObjectGroup);
+		Assert.Single(tile.GetComponentsInChildren<Properties>(), p => p.Type != Properties.objectType.scenery);
+		Assert.Contains(left.GetComponent<Renderer>().sharedMaterial, runner.wallColor);
+		return tile.GetComponentsInChildren<Properties>().Select(p => p.name).ToArray();
 	}
 }
