@@ -150,8 +150,9 @@ public class cinemaController : MonoBehaviour
 			{
 				leaveLevel();
 				// intIndex then equals lastIndex, so the last frame stays on screen without being
-				// loaded again.
+				// loaded again; play stops there, so the level is left once.
 				index = lastFrame;
+				playFactor = 0;
             }
 			else if(Playmode == playMode.PingPong)
 			{

@@ -269,7 +269,7 @@ public partial class csTempleRun : MonoBehaviour
 		if (Random.Range(0.0F, 1.0F) > 0.25F)
 		{
 			// Left or right bias on this set of coins? (or middle)
-			float bias = (float)(Random.Range(-1, 1));
+			float bias = (float)(Random.Range(-1, 2));
 			
 			if (cell.CellType == enCellType.LedgeLeft && cell.CellDirection == enCellDir.North)
 				bias = -1f;
@@ -428,7 +428,7 @@ public partial class csTempleRun : MonoBehaviour
 						if (Random.value < enemiesQuantity)
 						{
 							// Go left or right with any enemies?
-							float bias = (float)(Random.Range(-1, 1));
+							float bias = (float)(Random.Range(-1, 2));
 							
 							// Rotate to face the spawned out of the gate
 							Quaternion coinDir = Quaternion.identity;
@@ -507,7 +507,7 @@ public partial class csTempleRun : MonoBehaviour
 					{
 						if (Random.value < bonusQuantity)
 						{
-							float bias = (float)(Random.Range(-1, 1));
+							float bias = (float)(Random.Range(-1, 2));
 							
 							Quaternion coinDir = Quaternion.identity;
 							if (cell.CellDirection == enCellDir.North)

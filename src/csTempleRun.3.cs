@@ -353,8 +353,10 @@ public partial class csTempleRun : MonoBehaviour
                 rb.useGravity = true;
                 rb.constraints = RigidbodyConstraints.None;
             }
-            // Velocities were zeroed above, so the ragdoll goes back to the pool at rest.
+            // Velocities were zeroed above, so the ragdoll goes back to the pool at rest. The pool
+            // keeps it for the next death, so it is let go here and not destroyed below.
             PoolManager.Pools["Pool"].Despawn(m_playerRagDoll.transform);
+            m_playerRagDoll = null;
         }
         if (m_playerRagDoll != null)
         {
@@ -381,7 +383,7 @@ public partial class csTempleRun : MonoBehaviour
     /// </summary>
     void LoadLevelCell(int cellid, int myLevel, int myLoadLevelCellCount)
     {
-        if (LoadLevelCellCount > LevelDefinitionLevels[myLevel - 1].m_cellsLevel.Count)
+        if (myLoadLevelCellCount >= LevelDefinitionLevels[myLevel - 1].m_cellsLevel.Count)
         {
             return;
         }

@@ -449,7 +449,7 @@ public partial class csTempleRun : MonoBehaviour
 				int rndGrLuckyScenery = Random.Range(0, numSceL);
 				luckySceneryL[rndGrLuckyScenery].gameObject.SetActive(true);
 
-				if (luckySceneryL[rndGrLuckyScenery].GetComponent<Properties>().ObjectGroup != null)
+				if (luckySceneryL[rndGrLuckyScenery].GetComponent<Properties>().ObjectGroup != null && luckySceneryL[rndGrLuckyScenery].GetComponent<Properties>().ObjectGroup.Length > 0)
 				{
 					// The group picked on the left limits the right side to matching scenery, so
 					// both walls show the same group.
@@ -580,7 +580,10 @@ public partial class csTempleRun : MonoBehaviour
 
 	void NoRagDoll(bool upwardForce, bool IsLandMine, AudioClip clip)
 	{
-		AudioSource.PlayClipAtPoint(clip, m_player.transform.position);
+		if (clip)
+		{
+			AudioSource.PlayClipAtPoint(clip, m_player.transform.position);
+		}
 		m_player_stat = false;
 	}
 
@@ -659,14 +662,14 @@ public partial class csTempleRun : MonoBehaviour
 					// only to taps that never moved.
 					if (((touch.position.y - startPosUpDown.y) > minSwipeDistanceUpDownOnMove * GUIsF.x || (!swipeHasPhaseMove && (touch.position.y - startPosUpDown.y) > minSwipeDistanceUpDown * GUIsF.x)) && allowGoUp)
 					{
-						if ((startPosUpDown.x + sWidth / devForDist > touch.position.x) || (startPosUpDown.x - sWidth / devForDist < touch.position.x))
+						if ((startPosUpDown.x + sWidth / devForDist > touch.position.x) && (startPosUpDown.x - sWidth / devForDist < touch.position.x))
 						{
 							swipeMove = "Up";
 						}
 					}
 					else if (((touch.position.y - startPosUpDown.y) < -1 * minSwipeDistanceUpDownOnMove * GUIsF.x || (!swipeHasPhaseMove && (touch.position.y - startPosUpDown.y) < -1 * minSwipeDistanceUpDown * GUIsF.x)) && allowGoDown)
 					{
-						if ((startPosUpDown.x + sWidth / devForDist > touch.position.x) || (startPosUpDown.x - sWidth / devForDist < touch.position.x))
+						if ((startPosUpDown.x + sWidth / devForDist > touch.position.x) && (startPosUpDown.x - sWidth / devForDist < touch.position.x))
 						{
 							swipeMove = "Down";
 						}
@@ -713,7 +716,7 @@ public partial class csTempleRun : MonoBehaviour
 					if (swipeTime < maxSwipeTime && swipeDist > minSwipeDistanceUpDown * GUIsF.x
 						&& (touch.position.y - startPos.y) > minSwipeDistanceUpDown * GUIsF.x && swipeMode != "leftright" && allowGoUp)
 					{
-						if ((startPosUpDown.x + sWidth / devForDist > touch.position.x) || (startPosUpDown.x - sWidth / devForDist < touch.position.x))
+						if ((startPosUpDown.x + sWidth / devForDist > touch.position.x) && (startPosUpDown.x - sWidth / devForDist < touch.position.x))
 						{
 							swipeMove = "Up";
 						}
@@ -721,7 +724,7 @@ public partial class csTempleRun : MonoBehaviour
 					else if (swipeTime < maxSwipeTime && swipeDist > minSwipeDistanceUpDown * GUIsF.x
 						&& (touch.position.y - startPos.y) < -1 * minSwipeDistanceUpDown * GUIsF.x && swipeMode != "leftright" && allowGoDown)
 					{
-						if ((startPosUpDown.x + sWidth / devForDist > touch.position.x) || (startPosUpDown.x - sWidth / devForDist < touch.position.x))
+						if ((startPosUpDown.x + sWidth / devForDist > touch.position.x) && (startPosUpDown.x - sWidth / devForDist < touch.position.x))
 						{
 							swipeMove = "Down";
 						}

@@ -169,9 +169,13 @@ namespace UnityEngine
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
 
-		/// <summary>Each clip played at a point, with the point.</summary>
+		/// <summary>Each clip played at a point, with the point. As in the engine, a null clip throws.</summary>
 		public static readonly List<KeyValuePair<AudioClip, Vector3>> playedAtPoint = new List<KeyValuePair<AudioClip, Vector3>>();
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { playedAtPoint.Add(new KeyValuePair<AudioClip, Vector3>(clip, position)); }
+		public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
+		{
+			if (clip == null) throw new System.NullReferenceException("PlayClipAtPoint: clip is null");
+			playedAtPoint.Add(new KeyValuePair<AudioClip, Vector3>(clip, position));
+		}
 	}
 
 	public enum RigidbodyConstraints { None = 0, FreezeAll = 126 }

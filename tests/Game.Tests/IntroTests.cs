@@ -58,9 +58,11 @@ public class IntroTests
 		SkipReceiver receiver = new GameObject("Receiver").AddComponent<SkipReceiver>();
 		Movie.levelChange = false;
 		Movie.sendMessageToGameobject = receiver.gameObject;
-		Program.Execute("frames 1");
-		Assert.Contains("scene 0", Program.Execute("click 10 10"));
+		Movie.lastFrame = 1;
+		Program.Execute("frames 10");
 		Assert.Equal(1, receiver.calls);
+		Assert.Contains("scene 0", Program.Execute("click 10 10"));
+		Assert.Equal(2, receiver.calls);
 		Assert.True(cinemaController.cinemaMoviePlayed);
 		cinemaController.cinemaMoviePlayed = false;
 	}

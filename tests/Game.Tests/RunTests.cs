@@ -29,11 +29,14 @@ public class RunTests
 		Cell menuCell = Cells(runner)[1];
 		Assert.Equal(runner.m_maxCells, Cells(runner).Count);
 		Assert.False(Alive(runner));
-		Assert.True(Game.Get<GameObject>(runner, "m_playerRagDoll").transform.position.y < -4000f);
+		GameObject ragdoll = Game.Get<GameObject>(runner, "m_playerRagDoll");
+		Assert.True(ragdoll.transform.position.y < -4000f);
 		Assert.Contains(Engine.buttons, b => b.Key == "Start");
 
 		Program.Execute("click Start");
 		Program.Execute("frames 1");
+		// The warm-up ragdoll waits in the pool for the first death
+		Assert.True(ragdoll != null && !ragdoll.activeSelf);
 		GameObject player = Player(runner);
 		Assert.True(Alive(runner));
 		Assert.NotSame(menuCell, Cells(runner)[1]);
@@ -457,6 +460,11 @@ public class RunTests
 			shown.UnionWith(CheckPlacing(runner, reused.transform));
 		}
 		Assert.Equal(new[] { "Bathtub", "Crate", "Cupboard", "Sink", "Stove", "Vase" }, shown.OrderBy(n => n));
+		// Left scenery of no group leaves the right side free
+		foreach (Properties p in reused.transform.Find("WallLeft").GetComponentsInChildren<Properties>(true))
+			p.ObjectGroup = new Properties.ObjectGroups[0];
+		for (int i = 0; i < 10; i++)
+			Game.Call(runner, "placeObjects", reused, runner.m_ITile);
 	}
 
 	/// <summary>The rules of one placing; returns the names of the pieces shown.</summary>
