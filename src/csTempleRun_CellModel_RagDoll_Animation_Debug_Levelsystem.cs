@@ -999,29 +999,29 @@ public partial class csTempleRun : MonoBehaviour
 				newCellLevel.m_decoRotation.Add(oneDeco.transform.rotation);
 				newCellLevel.m_decoPosition.Add(oneDeco.transform.position);
 			}
-			foreach (GameObject oneDeco in oldCell.m_coins)
+			foreach (GameObject oneCoin in oldCell.m_coins)
 			{
-				newCellLevel.m_coins.Add(oneDeco.name);
-				newCellLevel.m_coinsRotation.Add(oneDeco.transform.rotation);
-				newCellLevel.m_coinsPosition.Add(oneDeco.transform.position);
+				newCellLevel.m_coins.Add(oneCoin.name);
+				newCellLevel.m_coinsRotation.Add(oneCoin.transform.rotation);
+				newCellLevel.m_coinsPosition.Add(oneCoin.transform.position);
 			}
-			foreach (GameObject oneDeco in oldCell.m_mines)
+			foreach (GameObject oneMine in oldCell.m_mines)
 			{
-				newCellLevel.m_mines.Add(oneDeco.name);
-				newCellLevel.m_minesRotation.Add(oneDeco.transform.rotation);
-				newCellLevel.m_minesPosition.Add(oneDeco.transform.position);
+				newCellLevel.m_mines.Add(oneMine.name);
+				newCellLevel.m_minesRotation.Add(oneMine.transform.rotation);
+				newCellLevel.m_minesPosition.Add(oneMine.transform.position);
 			}
-			foreach (GameObject oneDeco in oldCell.m_enemies)
+			foreach (GameObject oneEnemy in oldCell.m_enemies)
 			{
-				newCellLevel.m_enemies.Add(oneDeco.name);
-				newCellLevel.m_enemiesRotation.Add(oneDeco.transform.rotation);
-				newCellLevel.m_enemiesPosition.Add(oneDeco.transform.position);
+				newCellLevel.m_enemies.Add(oneEnemy.name);
+				newCellLevel.m_enemiesRotation.Add(oneEnemy.transform.rotation);
+				newCellLevel.m_enemiesPosition.Add(oneEnemy.transform.position);
 			}
-			foreach (GameObject oneDeco in oldCell.m_bonus)
+			foreach (GameObject oneBonus in oldCell.m_bonus)
 			{
-				newCellLevel.m_bonus.Add(oneDeco.name);
-				newCellLevel.m_bonusRotation.Add(oneDeco.transform.rotation);
-				newCellLevel.m_bonusPosition.Add(oneDeco.transform.position);
+				newCellLevel.m_bonus.Add(oneBonus.name);
+				newCellLevel.m_bonusRotation.Add(oneBonus.transform.rotation);
+				newCellLevel.m_bonusPosition.Add(oneBonus.transform.position);
 			}
 			countCellsOn++;
 		}

@@ -194,7 +194,7 @@ public partial class csTempleRun : MonoBehaviour
 					bombDir = Quaternion.Euler(0f, 270f, 0f);
 				// Only create land mines on normal cells
 				float bHeight=bombHeight;
-				// Only Ruin cells get an actual mine, but the sign below is still considered for
+				// Only Stone cells get an actual mine, but the sign below is still considered for
 				// other themes.
 				if (cell.CellTheme == enCellTheme.Stone)
 				{
@@ -229,7 +229,7 @@ public partial class csTempleRun : MonoBehaviour
 				// Create a warning sign on the cell and point it in the direction we should be facing
 				if (m_LandMineSign != null)
 				{
-					// Ruin signs are raised by 1. Other themes are lowered by 5, and the y > 0
+					// Stone signs are raised by 1. Other themes are lowered by 5, and the y > 0
 					// check then drops those signs unless the cell stands higher than 5.
 					Vector3 vSignPos = cell.CellPosition + Vector3.up * (cell.CellTheme == enCellTheme.Stone ? 1f : -5f);
 					
@@ -284,12 +284,12 @@ public partial class csTempleRun : MonoBehaviour
 				bias = -1f;
 			
 			
-			Vector3 crv = Vector3.zero;
+			Vector3 coinLeftRight = Vector3.zero;
 			
 			if ((cell.CellDirection == enCellDir.North) || (cell.CellDirection == enCellDir.South))
-				crv.x = bias * 0.3f;
+				coinLeftRight.x = bias * 0.3f;
 			if ((cell.CellDirection == enCellDir.East) || (cell.CellDirection == enCellDir.West))
-				crv.z = bias * 0.3f;
+				coinLeftRight.z = bias * 0.3f;
 			
 			// About five coins, at v of roughly 0.5, 0.6, 0.7, 0.8 and 0.9.
 			for (float v = 0.5f; v < 1.0f; v += 0.1f)
@@ -361,12 +361,12 @@ public partial class csTempleRun : MonoBehaviour
 					
 					// The Y angle depends on v, so coins in one row get different rotations. v =
 					// 0.5 divides by 1, and v = 0.9 divides by 1.4.
-					Transform goldCoinTransform = PoolManager.Pools["Pool"].Spawn(curCoin.transform, coinPos + crv, Quaternion.Euler(goldCoinX,(goldCoinY + 360.0f) / (v + 0.5f),goldCoinZ));
+					Transform goldCoinTransform = PoolManager.Pools["Pool"].Spawn(curCoin.transform, coinPos + coinLeftRight, Quaternion.Euler(goldCoinX,(goldCoinY + 360.0f) / (v + 0.5f),goldCoinZ));
 					coinObject = goldCoinTransform.gameObject;
 				}
 				else
 				{
-					Transform goldCoinTransform = PoolManager.Pools["Pool"].Spawn(m_GoldCoin.transform, coinPos + crv, Quaternion.Euler(goldCoinX,(goldCoinY + 360.0f) / (v + 0.5f),goldCoinZ));
+					Transform goldCoinTransform = PoolManager.Pools["Pool"].Spawn(m_GoldCoin.transform, coinPos + coinLeftRight, Quaternion.Euler(goldCoinX,(goldCoinY + 360.0f) / (v + 0.5f),goldCoinZ));
 					coinObject = goldCoinTransform.gameObject;
 					
 					if(gingerbreadRun==true || changeColorCoins==true)
@@ -431,13 +431,13 @@ public partial class csTempleRun : MonoBehaviour
 							float bias = (float)(Random.Range(-1, 2));
 							
 							// Rotate to face the spawned out of the gate
-							Quaternion coinDir = Quaternion.identity;
+							Quaternion enemyDir = Quaternion.identity;
 							if (cell.CellDirection == enCellDir.North)
-								coinDir = Quaternion.Euler(0f, 180f, 0f);
+								enemyDir = Quaternion.Euler(0f, 180f, 0f);
 							if (cell.CellDirection == enCellDir.East)
-								coinDir = Quaternion.Euler(0f, 270f, 0f);
+								enemyDir = Quaternion.Euler(0f, 270f, 0f);
 							if (cell.CellDirection == enCellDir.West)
-								coinDir = Quaternion.Euler(0f, 90f, 0f);
+								enemyDir = Quaternion.Euler(0f, 90f, 0f);
 							
 							// ledge acts like a bias for left or right
 							if (cell.CellType == enCellType.LedgeLeft && cell.CellDirection == enCellDir.North)
@@ -453,11 +453,11 @@ public partial class csTempleRun : MonoBehaviour
 								bias = -1f;
 							
 							// Convert to an actual value
-							Vector3 bonusLeftRight = Vector3.zero;
+							Vector3 enemyLeftRight = Vector3.zero;
 							if ((cell.CellDirection == enCellDir.North) || (cell.CellDirection == enCellDir.South))
-								bonusLeftRight.x = bias * 0.3f;
+								enemyLeftRight.x = bias * 0.3f;
 							if ((cell.CellDirection == enCellDir.East) || (cell.CellDirection == enCellDir.West))
-								bonusLeftRight.z = bias * 0.3f;
+								enemyLeftRight.z = bias * 0.3f;
 							
 							// Get the base position
 							Vector3 enemyPos = cell.CellPosition;
@@ -481,7 +481,7 @@ public partial class csTempleRun : MonoBehaviour
 							
 							// Enemies must be non-empty. The exclusive max keeps the index in
 							// range.
-							Transform enemyTransform = PoolManager.Pools["Pool"].Spawn(Enemies[Random.Range(0,Enemies.Length)].transform, enemyPos + bonusLeftRight, coinDir);
+							Transform enemyTransform = PoolManager.Pools["Pool"].Spawn(Enemies[Random.Range(0,Enemies.Length)].transform, enemyPos + enemyLeftRight, enemyDir);
 							GameObject enemyObject = enemyTransform.gameObject;
 							killAllAnimations(enemyObject.transform);
 							
@@ -509,13 +509,13 @@ public partial class csTempleRun : MonoBehaviour
 						{
 							float bias = (float)(Random.Range(-1, 2));
 							
-							Quaternion coinDir = Quaternion.identity;
+							Quaternion bonusDir = Quaternion.identity;
 							if (cell.CellDirection == enCellDir.North)
-								coinDir = Quaternion.Euler(0f, 180f, 0f);
+								bonusDir = Quaternion.Euler(0f, 180f, 0f);
 							if (cell.CellDirection == enCellDir.East)
-								coinDir = Quaternion.Euler(0f, 270f, 0f);
+								bonusDir = Quaternion.Euler(0f, 270f, 0f);
 							if (cell.CellDirection == enCellDir.West)
-								coinDir = Quaternion.Euler(0f, 90f, 0f);
+								bonusDir = Quaternion.Euler(0f, 90f, 0f);
 							
 							if (cell.CellType == enCellType.LedgeLeft && cell.CellDirection == enCellDir.North)
 								bias = -1f;
@@ -526,12 +526,12 @@ public partial class csTempleRun : MonoBehaviour
 							if (cell.CellType == enCellType.LedgeRight && cell.CellDirection == enCellDir.East)
 								bias = -1f;
 							
-							Vector3 crv = Vector3.zero;
+							Vector3 bonusLeftRight = Vector3.zero;
 							
 							if ((cell.CellDirection == enCellDir.North) || (cell.CellDirection == enCellDir.South))
-								crv.x = bias * 0.3f;
+								bonusLeftRight.x = bias * 0.3f;
 							if ((cell.CellDirection == enCellDir.East) || (cell.CellDirection == enCellDir.West))
-								crv.z = bias * 0.3f;
+								bonusLeftRight.z = bias * 0.3f;
 							
 							Vector3 bonusPos = cell.CellPosition;
 							bonusPos.y = bonusHeight;
@@ -588,7 +588,7 @@ public partial class csTempleRun : MonoBehaviour
 							// An unassigned bonus prefab spawns nothing.
 							if (bonusObject)
 							{
-								Transform bonusTransform = PoolManager.Pools["Pool"].Spawn(bonusObject.transform, bonusPos + crv, coinDir);
+								Transform bonusTransform = PoolManager.Pools["Pool"].Spawn(bonusObject.transform, bonusPos + bonusLeftRight, bonusDir);
 								GameObject bonusObj = bonusTransform.gameObject;
 								killAllParticles(bonusObj.transform);
 								
