@@ -365,7 +365,7 @@ public partial class csTempleRun : MonoBehaviour
 						{
 							foreach (Transform SmallTransform in wallTransform.GetComponentsInChildren(typeof(Transform), true))
 							{
-								if ((bool)SmallTransform.GetComponent<Properties>())
+								if (SmallTransform.GetComponent<Properties>())
 								{
 									if (SmallTransform.GetComponent<Properties>().Type.ToString() == "scenery")
 									{
@@ -396,7 +396,7 @@ public partial class csTempleRun : MonoBehaviour
 						{
 							foreach (Transform SmallTransform in wallTransform.GetComponentsInChildren(typeof(Transform), true))
 							{
-								if ((bool)SmallTransform.GetComponent<Properties>())
+								if (SmallTransform.GetComponent<Properties>())
 								{
 									if (SmallTransform.GetComponent<Properties>().Type.ToString() == "scenery")
 									{
@@ -426,7 +426,7 @@ public partial class csTempleRun : MonoBehaviour
 				}
 				// Any tagged object that is neither scenery nor a poster counts as minor deco. All
 				// of them are hidden here so that exactly one is turned back on below.
-				if ((bool)wallTransform.GetComponent<Properties>())
+				if (wallTransform.GetComponent<Properties>())
 				{
 					if ((wallTransform.GetComponent<Properties>().Type.ToString() != "scenery") && (wallTransform.GetComponent<Properties>().Type.ToString() != "poster"))
 					{
@@ -946,14 +946,13 @@ public partial class csTempleRun : MonoBehaviour
 		// levelNumberToWorkOn is 1-based, so level n is written to list index n - 1.
 		Debug.Log("*************** Save Level " + levelNumberToWorkOn);
 		int countCellsOn = 0;
-		foreach (stCell oneCell in m_cells)
+		foreach (stCell oldCell in m_cells)
 		{
 			stCellLevel LevelCellOn = new stCellLevel(Vector3.zero, enCellDir.North, enCellType.Run);
 			// Indexing by countCellsOn assumes the level's m_cellsLevel was empty when saving
 			// started, so that each index reaches the entry just appended.
 			LevelDefinitionLevels[levelNumberToWorkOn - 1].m_cellsLevel.Add(LevelCellOn);
 			stCellLevel newCellLevel = LevelDefinitionLevels[levelNumberToWorkOn - 1].m_cellsLevel[countCellsOn];
-			stCell oldCell = oneCell;
 			newCellLevel.CellDirection = oldCell.CellDirection;
 			if (oldCell.CellModel != null)
 			{

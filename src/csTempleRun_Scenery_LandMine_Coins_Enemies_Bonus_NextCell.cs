@@ -193,7 +193,6 @@ public partial class csTempleRun : MonoBehaviour
 				if (cell.CellDirection == csTempleRun.enCellDir.West)
 					bombDir = Quaternion.Euler(0f, 270f, 0f);
 				// Only create land mines on normal cells
-				float bHeight=bombHeight;
 				// Only Stone cells get an actual mine, but the sign below is still considered for
 				// other themes.
 				if (cell.CellTheme == enCellTheme.Stone)
@@ -204,12 +203,12 @@ public partial class csTempleRun : MonoBehaviour
 						// The random jitter is sideways across the path: along x for North, along
 						// z otherwise. The 0.1 lift keeps the mine just above the surface.
 						if (cell.CellDirection == csTempleRun.enCellDir.North)
-							mineTransform = PoolManager.Pools["Pool"].Spawn(m_LandMine.transform, cell.CellPosition + Vector3.up * bHeight + new Vector3 (Random.Range(-BombPositionRange, BombPositionRange), 0.1f,0f), bombDir);
+							mineTransform = PoolManager.Pools["Pool"].Spawn(m_LandMine.transform, cell.CellPosition + Vector3.up * bombHeight + new Vector3 (Random.Range(-BombPositionRange, BombPositionRange), 0.1f,0f), bombDir);
 						else
-							mineTransform = PoolManager.Pools["Pool"].Spawn(m_LandMine.transform, cell.CellPosition + Vector3.up * bHeight + new Vector3 (0f, 0.1f,Random.Range(-BombPositionRange, BombPositionRange)), bombDir);
+							mineTransform = PoolManager.Pools["Pool"].Spawn(m_LandMine.transform, cell.CellPosition + Vector3.up * bombHeight + new Vector3 (0f, 0.1f,Random.Range(-BombPositionRange, BombPositionRange)), bombDir);
 					}
 					else
-						mineTransform = PoolManager.Pools["Pool"].Spawn(m_LandMine.transform, cell.CellPosition + Vector3.up * bHeight + new Vector3 (0f, 0.1f,0f), bombDir);
+						mineTransform = PoolManager.Pools["Pool"].Spawn(m_LandMine.transform, cell.CellPosition + Vector3.up * bombHeight + new Vector3 (0f, 0.1f,0f), bombDir);
 					
 					GameObject mineObject = mineTransform.gameObject;
 					if (bombMaterial.Length!=0)
@@ -269,7 +268,7 @@ public partial class csTempleRun : MonoBehaviour
 		if (Random.Range(0.0F, 1.0F) > 0.25F)
 		{
 			// Left or right bias on this set of coins? (or middle)
-			float bias = (float)(Random.Range(-1, 2));
+			float bias = Random.Range(-1, 2);
 			
 			if (cell.CellType == enCellType.LedgeLeft && cell.CellDirection == enCellDir.North)
 				bias = -1f;
@@ -300,7 +299,7 @@ public partial class csTempleRun : MonoBehaviour
 				// Maps v to a distance from the cell centre along its heading. With m_cellSpacing
 				// 10, v = 0.5 gives 0 and v = 0.9 gives 4, so coins fill the forward half of the
 				// cell.
-				float fZOffset = v * (float)m_cellSpacing - (m_cellSpacing / 2);
+				float fZOffset = v * m_cellSpacing - (m_cellSpacing / 2);
 				switch (cell.CellDirection)
 				{
 				case enCellDir.North: coinPos.z += fZOffset; break;
@@ -428,7 +427,7 @@ public partial class csTempleRun : MonoBehaviour
 						if (Random.value < enemiesQuantity)
 						{
 							// Go left or right with any enemies?
-							float bias = (float)(Random.Range(-1, 2));
+							float bias = Random.Range(-1, 2);
 							
 							// Rotate to face the spawned out of the gate
 							Quaternion enemyDir = Quaternion.identity;
@@ -470,7 +469,7 @@ public partial class csTempleRun : MonoBehaviour
 							if (Random.value <= 0.5f)
 								v = Random.Range (0.6f, 0.95f);
 							
-							float fZOffset = v * (float)m_cellSpacing - (m_cellSpacing / 2);
+							float fZOffset = v * m_cellSpacing - (m_cellSpacing / 2);
 							switch (cell.CellDirection)
 							{
 							case enCellDir.North: enemyPos.z += fZOffset; break;
@@ -507,7 +506,7 @@ public partial class csTempleRun : MonoBehaviour
 					{
 						if (Random.value < bonusQuantity)
 						{
-							float bias = (float)(Random.Range(-1, 2));
+							float bias = Random.Range(-1, 2);
 							
 							Quaternion bonusDir = Quaternion.identity;
 							if (cell.CellDirection == enCellDir.North)
@@ -540,7 +539,7 @@ public partial class csTempleRun : MonoBehaviour
 							if (Random.value <= 0.5f)
 								v = Random.Range (0.6f, 0.95f);
 							
-							float fZOffset = v * (float)m_cellSpacing - (m_cellSpacing / 2);
+							float fZOffset = v * m_cellSpacing - (m_cellSpacing / 2);
 							switch (cell.CellDirection)
 							{
 							case enCellDir.North: bonusPos.z += fZOffset; break;
@@ -607,7 +606,7 @@ public partial class csTempleRun : MonoBehaviour
 	/// Each cell is added to m_cells before recursing, so list order is track order. The recursive
 	/// result is ignored, and true only means this call added a cell.
 	/// </summary>
-	bool CreateNextCell (stCell previous, int cellCount)
+	bool CreateNextCell (stCell prevCell, int cellCount)
 	{
 		// See if we have a full load of level geometry
 		if (cellCount >= m_maxCells)
@@ -617,8 +616,7 @@ public partial class csTempleRun : MonoBehaviour
 		stCell cell = new stCell(Vector3.zero, enCellDir.North, enCellType.Run);
 
 		// Set the cell theme to the same as the previous
-		stCell prevCell = previous;
-		cell.CellTheme = previous.CellTheme;
+		cell.CellTheme = prevCell.CellTheme;
 
 		// Position the cell in the right place based on previous cell direction
 		// Cells are placed in a continuous line
@@ -671,22 +669,22 @@ public partial class csTempleRun : MonoBehaviour
 		if (prevCell.CellDirection == enCellDir.North)
 		{
 			prevCell.NeighbourN = cell;
-			cell.NeighbourS = previous;
+			cell.NeighbourS = prevCell;
 		}
 		if (prevCell.CellDirection == enCellDir.South)
 		{
 			prevCell.NeighbourS = cell;
-			cell.NeighbourN = previous;
+			cell.NeighbourN = prevCell;
 		}
 		if (prevCell.CellDirection == enCellDir.East)
 		{
 			prevCell.NeighbourE = cell;
-			cell.NeighbourW = previous;
+			cell.NeighbourW = prevCell;
 		}
 		if (prevCell.CellDirection == enCellDir.West)
 		{
 			prevCell.NeighbourW = cell;
-			cell.NeighbourE = previous;
+			cell.NeighbourE = prevCell;
 		}
 		
 		// Add the new cell
