@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using Cell = csTempleRun.stCell;
 
-/// <summary>Jobs 3 to 10, 15, 18 and 19: the run scene as the program starts it.</summary>
+/// <summary>The run scene as the program starts it: track, steering, deaths, coins, mines, bonuses, enemies, camera, water, sky and music.</summary>
 public class RunTests
 {
 	static List<Cell> Cells(csTempleRun runner) { return Game.Get<List<Cell>>(runner, "m_cells"); }
